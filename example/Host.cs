@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Host
 {
-    public const float frame = 1f / 60f;
+    private const float frame = 1f / 60f;
     public QTEManager qteManager;
     public ObjectiveGameWithQTE game;
     public KeyHoldQTE keyHold;
