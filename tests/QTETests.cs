@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>
 /// Plays the example's scenes as a player does, reading the arrows from qteText.
 /// </summary>
-public class QTETests : IDisposable
+public class QTETests
 {
     private StringWriter output = new StringWriter();
     private StringWriter errors = new StringWriter();
@@ -20,12 +20,6 @@ public class QTETests : IDisposable
     {
         Console.SetOut(output);
         Console.SetError(errors);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
-        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
     }
 
     // The arrows as key names, in the order shown.
