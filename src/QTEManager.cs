@@ -26,6 +26,8 @@ public class QTEManager : MonoBehaviour
 
     public void StartQTE()
     {
+        // Stops an earlier QTE and its pending HideQTE, so neither acts on the new one.
+        StopAllCoroutines();
         qteText.gameObject.SetActive(true);
         GenerateRandomSequence(8);
         DisplaySequence();

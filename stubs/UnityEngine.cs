@@ -44,7 +44,7 @@ namespace UnityEngine
             {
                 behaviour.Call("Update");
             }
-            foreach (Coroutine coroutine in running)
+            foreach (Coroutine coroutine in running.Where(coroutines.Contains))
             {
                 coroutine.wait -= seconds;
                 if (coroutine.wait <= 0 && !Step(coroutine))
@@ -54,13 +54,18 @@ namespace UnityEngine
             }
         }
 
-        internal static void Start(IEnumerator routine)
+        internal static void Start(IEnumerator routine, MonoBehaviour owner)
         {
-            Coroutine coroutine = new Coroutine { routine = routine };
+            Coroutine coroutine = new Coroutine { routine = routine, owner = owner };
             if (Step(coroutine))
             {
                 coroutines.Add(coroutine);
             }
+        }
+
+        internal static void Stop(MonoBehaviour owner)
+        {
+            coroutines.RemoveAll(c => c.owner == owner);
         }
 
         // Runs a coroutine to its next yield; false when it has ended.
@@ -78,6 +83,7 @@ namespace UnityEngine
         {
             public IEnumerator routine;
             public float wait;
+            public MonoBehaviour owner;
         }
     }
 
@@ -103,7 +109,12 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine)
         {
-            Engine.Start(routine);
+            Engine.Start(routine, this);
+        }
+
+        public void StopAllCoroutines()
+        {
+            Engine.Stop(this);
         }
 
         // The scripts' Start, Update, OnEnable and OnDisable are private, so they are found by name.

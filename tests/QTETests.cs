@@ -104,6 +104,13 @@ public class QTETests
         Assert.Equal(5, Regex.Matches(host.qteManager.qteText.text, "color=white").Count);
         host.Play(new[] { "Up", "Down", "Left", "Right" }.First(a => a != arrows[3]));
         Assert.Contains("Failed!", host.qteManager.qteText.text);
+        // A new QTE within two seconds is not hidden by the old one.
+        host.Play("wait 1");
+        host.Play("T");
+        host.Play("wait 1.5");
+        Assert.True(host.qteManager.qteText.gameObject.activeSelf);
+        PressAll(host);
+        Assert.Contains("Success!", host.qteManager.qteText.text);
         host.Play("wait 1.9");
         Assert.True(host.qteManager.qteText.gameObject.activeSelf);
         host.Play("wait 0.2");
