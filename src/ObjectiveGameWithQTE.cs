@@ -96,8 +96,8 @@ public class ObjectiveGameWithQTE : MonoBehaviour
         countdownText.gameObject.SetActive(true);
         qteInProgress = true;
 
-        // This loop runs to the end even after success, so "FAILED" is written to the hidden text
-        // then.
+        // CompleteObjective stops this loop on success, so "FAILED" is written only when time
+        // runs out.
         while (elapsedTime < countdownTime)
         {
             elapsedTime += Time.deltaTime;
@@ -111,6 +111,8 @@ public class ObjectiveGameWithQTE : MonoBehaviour
         delayFillerImage.fillAmount = 0f;
         delayFillerImage.gameObject.SetActive(false);
         countdownText.text = "FAILED";
+        // The objective has failed, so a later QTE no longer completes it.
+        qteManager.OnQTECompleted -= CompleteObjective;
         qteInProgress = false;
     }
 
@@ -129,6 +131,8 @@ public class ObjectiveGameWithQTE : MonoBehaviour
         // Unsubscribes so a later QTE run does not call this handler a second time.
         qteManager.OnQTECompleted -= CompleteObjective;
         objectiveCompleted = true;
+        // Stops the countdown, so the bar stops draining.
+        StopAllCoroutines();
         countdownText.gameObject.SetActive(false);
         MethodOne();
         MethodTwo();
