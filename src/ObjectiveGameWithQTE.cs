@@ -134,8 +134,8 @@ public class ObjectiveGameWithQTE : MonoBehaviour
         // Stops the countdown, so the bar stops draining.
         StopAllCoroutines();
         countdownText.gameObject.SetActive(false);
-        MethodOne();
-        MethodTwo();
+        ShowWinImage();
+        ShowNagaImage();
     }
 
     private void QTEFail()
@@ -144,13 +144,13 @@ public class ObjectiveGameWithQTE : MonoBehaviour
         countdownText.text = "Time's up!";
         qteInProgress = false;
     }
-    private void MethodOne()
+    private void ShowWinImage()
     {
         Debug.Log("Method One Executed!");
         win.gameObject.SetActive(true);
     }
 
-    private void MethodTwo()
+    private void ShowNagaImage()
     {
         Debug.Log("Method Two Executed!");
         naga.gameObject.SetActive(true);
